@@ -17,6 +17,7 @@ using BepInEx.Configuration;
 using BepInEx.Logging;
 using HarmonyLib;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.Networking;
 
 namespace Clapper;
@@ -137,7 +138,7 @@ public class ClapperPlugin : BaseUnityPlugin
             LevelPoint p = points[UnityEngine.Random.Range(0, points.Count)];
             if (p == null || p.Truck) continue;
             if ((p.transform.position - PlayerAvatar.instance.transform.position).sqrMagnitude < 400f) continue;
-            if (!UnityEngine.AI.NavMesh.SamplePosition(p.transform.position, out UnityEngine.AI.NavMeshHit hit, 3f, -1)) continue;
+            if (!NavMesh.SamplePosition(p.transform.position, out NavMeshHit hit, 3f, NavMesh.AllAreas)) continue;
             LevelGenerator.Instance.EnemySpawn(setup, hit.position);
             Log.LogInfo("Chaos: extra Clapper spawned.");
             return;
@@ -149,11 +150,11 @@ public class ClapperPlugin : BaseUnityPlugin
         if (Envelope == null || Envelope.Length == 0) return 0f;
         // Time maps to a frame by truncating time / 0.02 and clamping: 0.05 s gives frame 2. Times
         // past the end hold the last frame, and negative times hold the first.
-        int i = UnityEngine.Mathf.Clamp((int)(time / EnvelopeStep), 0, Envelope.Length - 1);
+        int i = Mathf.Clamp((int)(time / EnvelopeStep), 0, Envelope.Length - 1);
         return Envelope[i];
     }
 
-    private static void BuildEnvelope(UnityEngine.AudioClip clip)
+    private static void BuildEnvelope(AudioClip clip)
     {
         int channels = clip.channels;
         // Samples are interleaved by channel, so the buffer holds samples × channels floats. If
@@ -162,7 +163,7 @@ public class ClapperPlugin : BaseUnityPlugin
         if (!clip.GetData(data, 0)) return;
         // A hop is 20 ms of samples. At 44100 Hz that is 882 samples, and a 44100-sample clip
         // yields 44100 / 882 + 1 = 51 frames, the extra frame covering any leftover samples.
-        int hop = UnityEngine.Mathf.Max(1, (int)(clip.frequency * EnvelopeStep));
+        int hop = Mathf.Max(1, (int)(clip.frequency * EnvelopeStep));
         int frames = clip.samples / hop + 1;
         float[] env = new float[frames];
         // Each frame keeps its largest absolute sample across all channels. The overall peak
@@ -172,11 +173,11 @@ public class ClapperPlugin : BaseUnityPlugin
         {
             float peak = 0f;
             int start = f * hop;
-            int end = UnityEngine.Mathf.Min(clip.samples, start + hop);
+            int end = Mathf.Min(clip.samples, start + hop);
             for (int i = start; i < end; i++)
             {
                 for (int c = 0; c < channels; c++)
-                    peak = UnityEngine.Mathf.Max(peak, UnityEngine.Mathf.Abs(data[i * channels + c]));
+                    peak = Mathf.Max(peak, Mathf.Abs(data[i * channels + c]));
             }
             env[f] = peak;
             if (peak > peakOverall) peakOverall = peak;
@@ -187,7 +188,7 @@ public class ClapperPlugin : BaseUnityPlugin
             float v = env[f] / peakOverall;
             // Values rise at once but fall gradually: a frame at 1.0 followed by silence reads
             // 0.55, then about 0.30.
-            prev = v > prev ? v : UnityEngine.Mathf.Lerp(v, prev, 0.55f);
+            prev = v > prev ? v : Mathf.Lerp(v, prev, 0.55f);
             env[f] = prev;
         }
         Envelope = env;

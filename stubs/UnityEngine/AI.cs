@@ -14,6 +14,8 @@ public struct NavMeshHit
 
 public static class NavMesh
 {
+    public const int AllAreas = -1;
+
     internal static readonly List<(Vector3 min, Vector3 max)> floors = new();
 
     // The host's part: a flat floor at min.y, from min to max in x and z.
